@@ -106,7 +106,7 @@ namespace TTEC
             // Each line holds the values for one (i, j) pair: four blocks 16 characters apart,
             // each with four 3-character integers 4 characters apart, stored as stackdata[i, k, j,
             // l] for block k and field l.
-            StreamReader glohFile = new StreamReader("D:\\Web\\WebApplication3(要)\\algorithm3_data\\stack.txt");    //ファイル名(経路含む)を指定して、構文作成
+            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/stack.txt");    //ファイル名(経路含む)を指定して、構文作成
             string lohline;
             for (int i = 0; i < 4; i++)
             {
@@ -135,7 +135,7 @@ namespace TTEC
         public static void setTStackHData()
         {
             // Same layout as stack.txt: line (i, j), block k, field l, stored as [i, k, j, l].
-            StreamReader glohFile = new StreamReader("D:\\Web\\WebApplication3(要)\\algorithm3_data\\tstackhairpin.txt");
+            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/tstackhairpin.txt");
             string lohline;
             for (int i = 0; i < 4; i++)
             {
@@ -162,7 +162,7 @@ namespace TTEC
         public static void setTStackIData()
         {
             // Same layout as stack.txt: line (i, j), block k, field l, stored as [i, k, j, l].
-            StreamReader glohFile = new StreamReader("D:\\Web\\WebApplication3(要)\\algorithm3_data\\tstackinterior.txt");
+            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/tstackinterior.txt");
             string lohline;
             for (int i = 0; i < 4; i++)
             {
@@ -190,7 +190,7 @@ namespace TTEC
         {
             // Thirty lines, one per loop size 1 to 30, each with three 3-character integers at a
             // 4-character stride.
-            StreamReader glohFile = new StreamReader("D:\\Web\\WebApplication3(要)\\algorithm3_data\\loop.txt");
+            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/loop.txt");
             string lohline;
 
             for (int i = 0; i < 30; i++)
@@ -215,7 +215,7 @@ namespace TTEC
         {
             // Each line starts with the 5-base closing pair plus loop, and EnergyH reads its bonus
             // from characters 6 to 8.
-            StreamReader glohFile = new StreamReader("D:\\Web\\WebApplication3(要)\\algorithm3_data\\triloop.txt");
+            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/triloop.txt");
 
             for (int i = 0; i < 16; i++)
             {
@@ -231,7 +231,7 @@ namespace TTEC
         {
             // Lines are grouped 13 per closing pair in the order AT, CG, GC, TA, GT, TG; EnergyH
             // scans only the block for the pair it sees.
-            StreamReader glohFile = new StreamReader("D:\\Web\\WebApplication3(要)\\algorithm3_data\\tetraloop.txt");
+            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/tetraloop.txt");
             for (int i = 0; i < 78; i++)
             {
                 tetraloop_data[i] = glohFile.ReadLine();
@@ -246,7 +246,7 @@ namespace TTEC
         {
             // Per line, sixteen 4-character values start at column 2 with a 6-character stride;
             // the values are in kcal/mol and are scaled by 10 when used.
-            StreamReader glohFile = new StreamReader("D:\\Web\\WebApplication3(要)\\algorithm3_data\\interior2x2.txt");
+            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/interior2x2.txt");
             string lohline;
             for (int i = 0; i < 6; i++)
             {
@@ -273,7 +273,7 @@ namespace TTEC
         {
             // Each line holds six 24-character blocks from column 2, each with four 4-character
             // values 6 apart, stored as [i, l, j, k, m] for block l and field m.
-            StreamReader glohFile = new StreamReader("D:\\Web\\WebApplication3(要)\\algorithm3_data\\interior1x2.txt");
+            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/interior1x2.txt");
             string lohline;
             for (int i = 0; i < 6; i++)
             {
@@ -303,7 +303,7 @@ namespace TTEC
         public static void setDuplex_Data()
         {
             // One line of 16 space-separated values, indexed by first base * 4 + second base.
-            StreamReader glohFile = new StreamReader("D:\\Web\\WebApplication3(要)\\algorithm3_data\\RNA_DNA.txt");
+            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/RNA_DNA.txt");
             string lohstrLine = glohFile.ReadLine();
             char[] delimiters = { ' ' };
             string[] lohsIsize = lohstrLine.Split(delimiters);
