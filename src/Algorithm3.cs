@@ -562,10 +562,10 @@ namespace TTEC
                 return tmp;
 
             }
-            else if (!(i_k_l_j_Isize <= 4))//ターミナルミスマッチ効果による
+            else if (!(i_k_l_j_Isize <= 4) || i_k == 3 || l_j == 3)//ターミナルミスマッチ効果による
             {
-                // Loops of 5 or more unpaired bases use the size penalty plus a terminal mismatch
-                // term on each closing pair.
+                // Loops of 5 or more unpaired bases, and 1x3 loops, which have no table of their
+                // own, use the size penalty plus a terminal mismatch term on each closing pair.
                 int tmp = loopsizdedata[2, i_k_l_j_Isize - 1];
 
                 int i_Base = stemloop_array[i];

@@ -30,6 +30,17 @@ namespace TTEC.Tests
         }
 
         [Fact]
+        public void OneByThreeInteriorLoop()
+        {
+            // GC/GC -3.3, GC/CG -3.4; 1x3 loop 1.7 + mismatches CG/AA 0, CG/AA 0; inner -6.3
+            Algorithm3.FreeEnergy("", "GGCAGGCGAAAGCCAAAGCC", "", "");
+            Assert.Equal(-11.3, Algorithm3.hairpinEnergy, 6);
+            Assert.Equal("11101110000111000111", Algorithm3.Structure);
+            Algorithm3.FreeEnergy("", "GGCAAAGGCGAAAGCCAGCC", "", "");
+            Assert.Equal(-11.3, Algorithm3.hairpinEnergy, 6);
+        }
+
+        [Fact]
         public void OneBaseBulge()
         {
             Algorithm3.FreeEnergy("", "GGAGCGAAAGCCC", "", "");
