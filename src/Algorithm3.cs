@@ -63,8 +63,9 @@ namespace TTEC
         static void setStemLoopArray()
         {
             // Bases are coded A=0, C=1, G=2, T or U=3, so a pair test can use sums: 3 for A-T or
-            // C-G, 5 for G-T.
-            stemLoopchar_array = stemLoop.ToCharArray();
+            // C-G, 5 for G-T. U is read as T, so the triloop and tetraloop lookups, which are
+            // written with T, match RNA input too.
+            stemLoopchar_array = stemLoop.Replace('U', 'T').ToCharArray();
 
             stemloop_array = new int[stemLoop.Length];
             for (int i = 0; i < stemLoop.Length; i++)

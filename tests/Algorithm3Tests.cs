@@ -27,6 +27,9 @@ namespace TTEC.Tests
             Assert.Equal(-6.3, Algorithm3.hairpinEnergy, 6);
             Assert.Equal("1110000111", Algorithm3.Structure);
             Assert.Equal("00" + "1110000111" + "00", Algorithm3.Full_Structure);
+            // U reads as T, so the CUUCGG tetraloop bonus -3.0 counts
+            Algorithm3.FreeEnergy("", "GGACUUCGGUCC", "", "");
+            Assert.Equal(-7.1, Algorithm3.hairpinEnergy, 6);
         }
 
         [Fact]
