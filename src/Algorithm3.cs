@@ -107,27 +107,27 @@ namespace TTEC
             // Each line holds the values for one (i, j) pair: four blocks 16 characters apart,
             // each with four 3-character integers 4 characters apart, stored as stackdata[i, k, j,
             // l] for block k and field l.
-            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/stack.txt");    //ファイル名(経路含む)を指定して、構文作成
-            string lohline;
+            StreamReader file = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/stack.txt");    //ファイル名(経路含む)を指定して、構文作成
+            string line;
             for (int i = 0; i < 4; i++)
             {
                 for (int j = 0; j < 4; j++)
                 {
-                    lohline = glohFile.ReadLine();
+                    line = file.ReadLine();
                     for (int k = 0; k < 4; k++)
                     {
-                        string strLine = lohline.Substring(16 * k, 15);
+                        string strLine = line.Substring(16 * k, 15);
                         for (int l = 0; l < 4; l++)
                         {
-                            string string116 = strLine.Substring(4 * l, 3);
+                            string field = strLine.Substring(4 * l, 3);
                             // Values are integer energies in tenths of kcal/mol, the same unit as
                             // G_matrix, which FreeEnergy divides by 10 at the end.
-                            stackdata[i, k, j, l] = Convert.ToInt32(string116);
+                            stackdata[i, k, j, l] = Convert.ToInt32(field);
                         }
                     }
                 }
             }
-            glohFile.Close();
+            file.Close();
         }
 
         /// <summary>
@@ -136,25 +136,25 @@ namespace TTEC
         public static void setTStackHData()
         {
             // Same layout as stack.txt: line (i, j), block k, field l, stored as [i, k, j, l].
-            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/tstackhairpin.txt");
-            string lohline;
+            StreamReader file = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/tstackhairpin.txt");
+            string line;
             for (int i = 0; i < 4; i++)
             {
                 for (int j = 0; j < 4; j++)
                 {
-                    lohline = glohFile.ReadLine();
+                    line = file.ReadLine();
                     for (int k = 0; k < 4; k++)
                     {
-                        string strLine = lohline.Substring(16 * k, 15);
+                        string strLine = line.Substring(16 * k, 15);
                         for (int l = 0; l < 4; l++)
                         {
-                            string string116 = strLine.Substring(4 * l, 3);
-                            tstack_H_data[i, k, j, l] = Convert.ToInt32(string116);
+                            string field = strLine.Substring(4 * l, 3);
+                            tstack_H_data[i, k, j, l] = Convert.ToInt32(field);
                         }
                     }
                 }
             }
-            glohFile.Close();
+            file.Close();
         }
 
         /// <summary>
@@ -163,25 +163,25 @@ namespace TTEC
         public static void setTStackIData()
         {
             // Same layout as stack.txt: line (i, j), block k, field l, stored as [i, k, j, l].
-            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/tstackinterior.txt");
-            string lohline;
+            StreamReader file = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/tstackinterior.txt");
+            string line;
             for (int i = 0; i < 4; i++)
             {
                 for (int j = 0; j < 4; j++)
                 {
-                    lohline = glohFile.ReadLine();
+                    line = file.ReadLine();
                     for (int k = 0; k < 4; k++)
                     {
-                        string strLine = lohline.Substring(16 * k, 15);
+                        string strLine = line.Substring(16 * k, 15);
                         for (int l = 0; l < 4; l++)
                         {
-                            string string116 = strLine.Substring(4 * l, 3);
-                            tstack_I_data[i, k, j, l] = Convert.ToInt32(string116);
+                            string field = strLine.Substring(4 * l, 3);
+                            tstack_I_data[i, k, j, l] = Convert.ToInt32(field);
                         }
                     }
                 }
             }
-            glohFile.Close();
+            file.Close();
         }
 
         /// <summary>
@@ -191,22 +191,22 @@ namespace TTEC
         {
             // Thirty lines, one per loop size 1 to 30, each with three 3-character integers at a
             // 4-character stride.
-            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/loop.txt");
-            string lohline;
+            StreamReader file = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/loop.txt");
+            string line;
 
             for (int i = 0; i < 30; i++)
             {
-                lohline = glohFile.ReadLine();
+                line = file.ReadLine();
                 for (int j = 0; j < 3; j++)
                 {
-                    string string116 = lohline.Substring(4 * j, 3);
+                    string field = line.Substring(4 * j, 3);
                     // Columns are stored in reverse, so the first column lands in row 2 and the
                     // last in row 0; EnergyH reads row 0, bulges read row 1 and larger interior
                     // loops read row 2.
-                    loopsizdedata[2 - j, i] = Convert.ToInt32(string116);//Stackは1-3、Multiは0-2
+                    loopsizdedata[2 - j, i] = Convert.ToInt32(field);//Stackは1-3、Multiは0-2
                 }
             }
-            glohFile.Close();
+            file.Close();
         }
 
         /// <summary>
@@ -216,13 +216,13 @@ namespace TTEC
         {
             // Each line starts with the 5-base closing pair plus loop, and EnergyH reads its bonus
             // from characters 6 to 8.
-            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/triloop.txt");
+            StreamReader file = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/triloop.txt");
 
             for (int i = 0; i < 16; i++)
             {
-                triloop_data[i] = glohFile.ReadLine();
+                triloop_data[i] = file.ReadLine();
             }
-            glohFile.Close();
+            file.Close();
         }
 
         /// <summary>
@@ -232,12 +232,12 @@ namespace TTEC
         {
             // Lines are grouped 13 per closing pair in the order AT, CG, GC, TA, GT, TG; EnergyH
             // scans only the block for the pair it sees.
-            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/tetraloop.txt");
+            StreamReader file = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/tetraloop.txt");
             for (int i = 0; i < 78; i++)
             {
-                tetraloop_data[i] = glohFile.ReadLine();
+                tetraloop_data[i] = file.ReadLine();
             }
-            glohFile.Close();
+            file.Close();
         }
 
         /// <summary>
@@ -247,24 +247,24 @@ namespace TTEC
         {
             // Per line, sixteen 4-character values start at column 2 with a 6-character stride;
             // the values are in kcal/mol and are scaled by 10 when used.
-            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/interior2x2.txt");
-            string lohline;
+            StreamReader file = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/interior2x2.txt");
+            string line;
             for (int i = 0; i < 6; i++)
             {
                 for (int j = 0; j < 6; j++)
                 {
                     for (int k = 0; k < 16; k++)
                     {
-                        lohline = glohFile.ReadLine();
+                        line = file.ReadLine();
                         for (int l = 0; l < 16; l++)
                         {
-                            string string116 = lohline.Substring(6 * l + 2, 4);
-                            interior_2x2_data[i, j, k, l] = Convert.ToDouble(string116);
+                            string field = line.Substring(6 * l + 2, 4);
+                            interior_2x2_data[i, j, k, l] = Convert.ToDouble(field);
                         }
                     }
                 }
             }
-            glohFile.Close();
+            file.Close();
         }
 
         /// <summary>
@@ -274,28 +274,28 @@ namespace TTEC
         {
             // Each line holds six 24-character blocks from column 2, each with four 4-character
             // values 6 apart, stored as [i, l, j, k, m] for block l and field m.
-            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/interior1x2.txt");
-            string lohline;
+            StreamReader file = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/interior1x2.txt");
+            string line;
             for (int i = 0; i < 6; i++)
             {
                 for (int j = 0; j < 4; j++)
                 {
                     for (int k = 0; k < 4; k++)
                     {
-                        lohline = glohFile.ReadLine();
+                        line = file.ReadLine();
                         for (int l = 0; l < 6; l++)
                         {
-                            string strLine = lohline.Substring(24 * l + 2, 22);
+                            string strLine = line.Substring(24 * l + 2, 22);
                             for (int m = 0; m < 4; m++)
                             {
-                                string string116 = strLine.Substring(6 * m, 4);
-                                interior_1x2_data[i, l, j, k, m] = Convert.ToDouble(string116);
+                                string field = strLine.Substring(6 * m, 4);
+                                interior_1x2_data[i, l, j, k, m] = Convert.ToDouble(field);
                             }
                         }
                     }
                 }
             }
-            glohFile.Close();
+            file.Close();
         }
 
         /// <summary>
@@ -304,16 +304,15 @@ namespace TTEC
         public static void setDuplex_Data()
         {
             // One line of 16 space-separated values, indexed by first base * 4 + second base.
-            StreamReader glohFile = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/RNA_DNA.txt");
-            string lohstrLine = glohFile.ReadLine();
-            char[] delimiters = { ' ' };
-            string[] lohsIsize = lohstrLine.Split(delimiters);
+            StreamReader file = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + "algorithm3_data/RNA_DNA.txt");
+            string line = file.ReadLine();
+            string[] values = line.Split(' ');
             for (int i = 0; i < 16; i++)
             {
-                duplex_data[i] = Convert.ToDouble(lohsIsize[i]);
+                duplex_data[i] = Convert.ToDouble(values[i]);
             }
 
-            glohFile.Close();
+            file.Close();
         }
         #endregion
 
