@@ -17,7 +17,7 @@ namespace TTEC
         static char[] ttail_spacerchar_array;
         static int[] ttail_spacer_array;
 
-        static int[,] loopsizdedata = new int[3, 30];       //ループ－サイズデータ
+        static int[,] loopsize_data = new int[3, 30];       //ループ－サイズデータ
         static int[,,,] stackdata = new int[4, 4, 4, 4];   //スタック－データ
         static int[,,,] tstack_H_data = new int[4, 4, 4, 4];  //末端スタック(ヘアピンループ)－データ
         static int[,,,] tstack_I_data = new int[4, 4, 4, 4];  //末端スタック(内部ループ)－データ
@@ -203,7 +203,7 @@ namespace TTEC
                     // Columns are stored in reverse, so the first column lands in row 2 and the
                     // last in row 0; EnergyH reads row 0, bulges read row 1 and larger interior
                     // loops read row 2.
-                    loopsizdedata[2 - j, i] = Convert.ToInt32(field);//Stackは1-3、Multiは0-2
+                    loopsize_data[2 - j, i] = Convert.ToInt32(field);//Stackは1-3、Multiは0-2
                 }
             }
             file.Close();
@@ -549,7 +549,7 @@ namespace TTEC
             {
                 // Bulge: one side has no unpaired bases. Only a single-base bulge also gets the
                 // stacking term of the pairs around it.
-                int tmp = loopsizdedata[1, i_k_l_j_Isize - 1];
+                int tmp = loopsize_data[1, i_k_l_j_Isize - 1];
 
                 if (i_k_l_j_Isize == 1)
                 {
@@ -566,7 +566,7 @@ namespace TTEC
             {
                 // Loops of 5 or more unpaired bases, and 1x3 loops, which have no table of their
                 // own, use the size penalty plus a terminal mismatch term on each closing pair.
-                int tmp = loopsizdedata[2, i_k_l_j_Isize - 1];
+                int tmp = loopsize_data[2, i_k_l_j_Isize - 1];
 
                 int i_Base = stemloop_array[i];
                 int j_Base = stemloop_array[j];
@@ -684,20 +684,20 @@ namespace TTEC
             int tmp = 0;
             if ((l >= 3) && (l < maxHsize))
             {
-                tmp += loopsizdedata[0, l - 1];
-                string lohstr;
+                tmp += loopsize_data[0, l - 1];
+                string loop;
                 if (l == 3)
                 {
                     // The string covers the closing pair and loop, 5 characters, and is matched
                     // against the start of each triloop line.
-                    lohstr = "";
+                    loop = "";
                     for (int n = i; n <= j; n++)
                     {
-                        lohstr += stemLoopchar_array[n];
+                        loop += stemLoopchar_array[n];
                     }
                     for (int n = 0; n < 16; n++)
                     {
-                        if (lohstr.CompareTo(triloop_data[n].Substring(0, 5)) == 0)
+                        if (loop.CompareTo(triloop_data[n].Substring(0, 5)) == 0)
                         {
                             tmp += Convert.ToInt32(triloop_data[n].Substring(6, 3));
                         }
@@ -705,10 +705,10 @@ namespace TTEC
                 }
                 if (l == 4)
                 {
-                    lohstr = "";
+                    loop = "";
                     for (int n = i; n <= j; n++)
                     {
-                        lohstr += stemLoopchar_array[n];
+                        loop += stemLoopchar_array[n];
                     }
 
                     // Only the closing pairs A-T, C-G, G-C, T-A, G-T and T-G pick a tetraloop
@@ -717,7 +717,7 @@ namespace TTEC
                     {
                         for (int n = 0; n < 13; n++)
                         {
-                            if (lohstr.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
+                            if (loop.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
                             {
                                 tmp += Convert.ToInt32(tetraloop_data[n].Substring(7, 3));
                             }
@@ -727,7 +727,7 @@ namespace TTEC
                     {
                         for (int n = 13; n < 26; n++)
                         {
-                            if (lohstr.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
+                            if (loop.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
                             {
                                 tmp += Convert.ToInt32(tetraloop_data[n].Substring(7, 3));
                             }
@@ -737,7 +737,7 @@ namespace TTEC
                     {
                         for (int n = 26; n < 39; n++)
                         {
-                            if (lohstr.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
+                            if (loop.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
                             {
                                 tmp += Convert.ToInt32(tetraloop_data[n].Substring(7, 3));
                             }
@@ -747,7 +747,7 @@ namespace TTEC
                     {
                         for (int n = 39; n < 52; n++)
                         {
-                            if (lohstr.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
+                            if (loop.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
                             {
                                 tmp += Convert.ToInt32(tetraloop_data[n].Substring(7, 3));
                             }
@@ -757,7 +757,7 @@ namespace TTEC
                     {
                         for (int n = 52; n < 65; n++)
                         {
-                            if (lohstr.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
+                            if (loop.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
                             {
                                 tmp += Convert.ToInt32(tetraloop_data[n].Substring(7, 3));
                             }
@@ -767,7 +767,7 @@ namespace TTEC
                     {
                         for (int n = 65; n < 78; n++)
                         {
-                            if (lohstr.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
+                            if (loop.CompareTo(tetraloop_data[n].Substring(0, 6)) == 0)
                             {
                                 tmp += Convert.ToInt32(tetraloop_data[n].Substring(7, 3));
                             }
