@@ -470,7 +470,7 @@ namespace TTEC
             // Seven bases are kept back for the inner helix and its hairpin; this value caps how
             // far k and l may move inward when the span is short.
             int maxIsizeOver = (j - i - 1) - 7;
-            if (j - i - 1 - 7 >= maxIsize)
+            if (maxIsizeOver >= maxIsize)
             {
                 // k moves inward from i and l moves inward from j, bounded so the unpaired bases
                 // on both sides stay within maxIsize.
@@ -615,8 +615,7 @@ namespace TTEC
 
                     // The table is in kcal/mol; times 10 and cast to int truncates toward zero, so
                     // -1.25 becomes -12.
-                    double tmp_double = interior_2x2_data[n, m, i_Pair_and_l_Pair, j_Pair_and_k_Pair] * 10;//kcal/mol
-                    tmp += (int)tmp_double;
+                    tmp += (int)(interior_2x2_data[n, m, i_Pair_and_l_Pair, j_Pair_and_k_Pair] * 10);//kcal/mol
 
                 }
                 if (i_k == 1 && l_j == 2)
@@ -641,8 +640,7 @@ namespace TTEC
                     int s = stemloop_array[l + 1];
                     int t = stemloop_array[i + 1];
                     int u = stemloop_array[j - 1];
-                    double tmp_double = interior_1x2_data[n, m, s, t, u] * 10;//kcal/mol
-                    tmp += (int)tmp_double;
+                    tmp += (int)(interior_1x2_data[n, m, s, t, u] * 10);//kcal/mol
                 }
                 if (i_k == 2 && l_j == 1)
                 {
@@ -666,8 +664,7 @@ namespace TTEC
                     int s = stemloop_array[i + 1];
                     int t = stemloop_array[j - 1];
                     int u = stemloop_array[k - 1];
-                    double tmp_double = interior_1x2_data[n, m, s, t, u] * 10;
-                    tmp += (int)tmp_double;
+                    tmp += (int)(interior_1x2_data[n, m, s, t, u] * 10);
                 }
                 return tmp;
             }
@@ -933,8 +930,7 @@ namespace TTEC
         /// </summary>
         private static double efficiency()
         {
-            double Efficiency = 0.0;
-            return Efficiency;
+            return 0.0;
         }
 
         /// <summary>
