@@ -74,7 +74,7 @@ namespace TTEC
                 if (stemLoopchar_array[i] == 'A') stemloop_array[i] = 0;
                 if (stemLoopchar_array[i] == 'C') stemloop_array[i] = 1;
                 if (stemLoopchar_array[i] == 'G') stemloop_array[i] = 2;
-                if (stemLoopchar_array[i] == 'T' || stemLoopchar_array[i] == 'U') stemloop_array[i] = 3;
+                if (stemLoopchar_array[i] == 'T') stemloop_array[i] = 3;
             }
         }
 
