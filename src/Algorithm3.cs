@@ -824,18 +824,16 @@ namespace TTEC
         /// </summary>
         public static string Traceback_string()
         {
-            // This local string shadows the Structure field; FreeEnergy stores the return value in
-            // the field.
-            string Structure = "";
+            string structure = "";
             // Must run after setGMatrix, since tracing reads G_matrix and GBI_Next_Pair.
             Structure_Traceback(0, stemLoop.Length - 1);
             for (int i = 0; i < stemLoop.Length; i++)
             {
                 // One digit per base: 1 paired, 0 unpaired, the default of the freshly created
                 // array.
-                Structure += Secondary_Structure[i];
+                structure += Secondary_Structure[i];
             }
-            return Structure;
+            return structure;
         }
 
         /// <summary>
@@ -912,17 +910,17 @@ namespace TTEC
         {
             // Zeros for the A-tail bases first, then the stem-loop structure, then zeros for
             // spacer and T-tail, one character per base.
-            string Full_Structure = "";
+            string fullStructure = "";
             for (int i = 0; i < atail.Length; i++)
             {
-                Full_Structure += "0";
+                fullStructure += "0";
             }
-            Full_Structure += Structure;
+            fullStructure += Structure;
             for (int i = 0; i < (ttail.Length + spacer.Length); i++)
             {
-                Full_Structure += "0";
+                fullStructure += "0";
             }
-            return Full_Structure;
+            return fullStructure;
         }
 
         /// <summary>
