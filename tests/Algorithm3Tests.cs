@@ -1,4 +1,3 @@
-using TTEC;
 using Xunit;
 
 namespace TTEC.Tests
